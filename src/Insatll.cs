@@ -1,0 +1,6 @@
+namespace ZeroClientApp
+{
+    internal class Insatll
+    {
+    }
+}
