@@ -195,15 +195,7 @@ namespace ZeroClientApp
                     ProcessStartInfo startInfo = new ProcessStartInfo
                     {
                         FileName = "C:\\\\Program Files (x86)\\\\NICE\\\\DCV\\\\Client\\\\bin\\\\dcvviewer.exe",
-                        ArgumentList =
-                        {
-                            $"--host={targethost}",
-                            $"--user={enteredUsername}",
-                            $"--password={enteredPassword}",
-                            "--fullscreen",
-                            "--no-tearing",
-                            "--enable-fullscreen-grip"
-                        },
+                        Arguments = $"--host=\"{targethost}\" --user=\"{enteredUsername}\" --password=\"{enteredPassword}\" --fullscreen --no-tearing --enable-fullscreen-grip",
                         UseShellExecute = false,
                         RedirectStandardOutput = false,
                         RedirectStandardError = false,
@@ -211,7 +203,7 @@ namespace ZeroClientApp
                     };
                     if (!string.IsNullOrEmpty(allMonitors))
                     {
-                        startInfo.ArgumentList.Add(allMonitors);
+                        startInfo.Arguments += " " + allMonitors;
                     }
 
                     try
@@ -283,7 +275,6 @@ namespace ZeroClientApp
 
             // Username input
             txtUsername = new TextBox();
-            txtUsername.PlaceholderText = "Username";
             txtUsername.Font = new Font("Neue Montreal", 11f);
             txtUsername.Size = new System.Drawing.Size(controlWidth, controlHeight);
             txtUsername.Location = new System.Drawing.Point((ClientSize.Width - controlWidth) / 2, startY);
@@ -292,7 +283,6 @@ namespace ZeroClientApp
 
             // Password input
             txtPassword = new TextBox();
-            txtPassword.PlaceholderText = "Password";
             txtPassword.Font = new Font("Neue Montreal", 11f);
             txtPassword.Size = new System.Drawing.Size(controlWidth, controlHeight);
             txtPassword.UseSystemPasswordChar = true;

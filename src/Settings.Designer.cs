@@ -232,7 +232,7 @@ namespace ZeroClientApp
             this.loadingPictureBox.SizeMode = PictureBoxSizeMode.StretchImage;
             this.loadingPictureBox.TabIndex = 6;
             this.loadingPictureBox.TabStop = false;
-            this.loadingPictureBox.Image = Image.FromFile(System.IO.Path.Combine(Application.StartupPath, "images\\spinner.gif"));
+            this.loadingPictureBox.Image = Image.FromFile(System.IO.Path.Combine(Application.StartupPath, "images", "spinner.gif"));
             // 
             // Settings
             // 
