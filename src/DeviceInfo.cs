@@ -48,7 +48,7 @@ namespace ZeroClientApp
                 // Construct the URL to fetch the device info JSON
                 var deviceUrls = new string[]
                 {
-                    $"https://publicendpoint.devices.example/device/{uuid}.json"
+                    $"{GetApiUrlFromRegistry()}/device/{uuid}.json"
                 };
 
                 // Try to get a successful response from the URLs for the device data
@@ -96,7 +96,7 @@ namespace ZeroClientApp
                 // Use JSON endpoint for tenant info
                 string[] tenantUrls = new string[]
                 {
-                    $"https://publicendpoint.devices.example/tenant/{tenantUuid}/{tenantUuid}.json"
+                    $"{GetApiUrlFromRegistry()}/tenant/{tenantUuid}/{tenantUuid}.json"
                 };
 
                 string tenantResponseBody = await TryGetResponseFromUrls(tenantUrls);
@@ -261,6 +261,16 @@ namespace ZeroClientApp
             }
 
             return tenantUuid;
+        }
+
+        // Method to fetch the optional endpoint address "api_url" from the registry
+        public static string GetApiUrlFromRegistry()
+        {
+            using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+            using (var key = baseKey.OpenSubKey(@"SOFTWARE\Melviren"))
+            {
+                return key?.GetValue("api_url") as string ?? "https://publicendpoint.devices.example";
+            }
         }
 
         // Method to ensure the cache directory exists
