@@ -173,16 +173,17 @@ namespace ZeroClientApp
                     }
 
                     // Send the HTTP request
-                    HttpResponseMessage response = await client.GetAsync(url);
+                    using (HttpResponseMessage response = await client.GetAsync(url))
+                    {
+                        // Clear authentication header after the request to avoid unintended reuse
+                        client.DefaultRequestHeaders.Authorization = null;
 
-                    // Clear authentication header after the request to avoid unintended reuse
-                    client.DefaultRequestHeaders.Authorization = null;
+                        // Ensure the response indicates success
+                        response.EnsureSuccessStatusCode();
 
-                    // Ensure the response indicates success
-                    response.EnsureSuccessStatusCode();
-
-                    Logger.Log($"Successfully fetched data from URL: {url}");
-                    return await response.Content.ReadAsStringAsync();
+                        Logger.Log($"Successfully fetched data from URL: {url}");
+                        return await response.Content.ReadAsStringAsync();
+                    }
                 }
                 catch (HttpRequestException httpEx)
                 {

@@ -74,7 +74,7 @@ namespace ZeroClientApp
 
             try
             {
-                uuid = UUIDFetcher.GetWindowsUUID();
+                uuid = await Task.Run(() => UUIDFetcher.GetWindowsUUID());
                 if (string.IsNullOrWhiteSpace(uuid))
                 {
                     throw new Exception("UUID could not be retrieved.");
@@ -92,7 +92,7 @@ namespace ZeroClientApp
             {
                 try
                 {
-                    deviceInfo = await DeviceInfoFetcher.FetchDeviceInfo(uuid);
+                    deviceInfo = await DeviceInfoFetcher.FetchDeviceInfo(uuid) ?? deviceInfo;
                     if (deviceInfo != null && deviceInfo.machines != null)
                     {
                         PopulateMachinesDropdown(deviceInfo.machines);
@@ -126,7 +126,7 @@ namespace ZeroClientApp
         {
             string enteredUsername = txtUsername.Text;
 
-            if (!string.IsNullOrWhiteSpace(enteredUsername) && deviceInfo?.machines != null)
+            if (!overrideMode && !string.IsNullOrWhiteSpace(enteredUsername) && deviceInfo?.machines != null)
             {
                 var matchingMachine = deviceInfo.machines.FirstOrDefault(m =>
                     m.assignedUsers.Contains(enteredUsername, StringComparer.OrdinalIgnoreCase));
@@ -145,13 +145,14 @@ namespace ZeroClientApp
 
         private void PopulateMachinesDropdown(List<Machine> machines)
         {
+            string selectedMachineName = comboMachines.SelectedItem?.ToString();
             comboMachines.Items.Clear();
             foreach (var machine in machines)
             {
                 comboMachines.Items.Add(machine.machineName);
             }
-            comboMachines.Enabled = false;
-            comboMachines.SelectedIndex = -1;
+            comboMachines.Enabled = overrideMode;
+            comboMachines.SelectedItem = selectedMachineName;
         }
 
         private void BtnConnect_Click(object sender, EventArgs e)
@@ -170,6 +171,7 @@ namespace ZeroClientApp
 
                 if (matchingMachine != null)
                 {
+                    comboMachines.SelectedItem = matchingMachine.machineName;
                     ConnectToMachine(enteredUsername, enteredPassword);
                 }
                 else
@@ -245,8 +247,10 @@ namespace ZeroClientApp
 
         private void BtnSettings_Click(object sender, EventArgs e)
         {
-            Settings settingsWindow = new Settings();
-            settingsWindow.ShowDialog();
+            using (Settings settingsWindow = new Settings())
+            {
+                settingsWindow.ShowDialog();
+            }
         }
 
         private void ConfigureUI()

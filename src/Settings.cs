@@ -19,7 +19,7 @@ namespace ZeroClientApp
             loadingPictureBox.Visible = true;
 
             // Initialize the IP refresh timer
-            ipRefreshTimer = new Timer();
+            ipRefreshTimer = new Timer(components);
             // Timer.Tick runs on the UI thread, so RefreshLocalIPs can set label text without
             // marshalling.
             ipRefreshTimer.Interval = 300000; // 5 minutes
@@ -55,7 +55,7 @@ namespace ZeroClientApp
             try
             {
                 // Fetch device info and update the tenant and serial number
-                string serialNumber = UUIDFetcher.GetWindowsUUID();
+                string serialNumber = await Task.Run(() => UUIDFetcher.GetWindowsUUID());
 
                 if (!string.IsNullOrEmpty(serialNumber))
                 {

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace ZeroClientApp.Tests
@@ -60,6 +61,26 @@ namespace ZeroClientApp.Tests
                 machines.Items.Clear();
                 Ui.Tick(refresh);
                 Ui.PumpUntil(() => machines.Items.Count == 3, "the refreshed machine list");
+
+                // A refresh that cannot reach the endpoint keeps the machines known so far.
+                using (RegistryKey key = Ui.Melviren())
+                {
+                    string api = (string)key.GetValue("api_url");
+                    key.SetValue("api_url", "http://127.0.0.1:9");
+                    try
+                    {
+                        Ui.Tick(refresh);
+                        Ui.PumpUntil(() => Logger.LastStatus.StartsWith("Error fetching device or tenant info"), "the failed refresh");
+                    }
+                    finally
+                    {
+                        key.SetValue("api_url", api);
+                    }
+                }
+                int before = Ui.Calls().Length;
+                Type(form, "bob");
+                Assert.Null(Ui.ClickForMessage(Ui.Button(form, "Connect")));
+                Assert.StartsWith("dcvviewer --host=desk-01.sample.test --user=bob ", Ui.NextCall(before, "the viewer"));
             });
         }
 
