@@ -196,7 +196,7 @@ namespace ZeroClientApp
 
                     ProcessStartInfo startInfo = new ProcessStartInfo
                     {
-                        FileName = "C:\\\\Program Files (x86)\\\\NICE\\\\DCV\\\\Client\\\\bin\\\\dcvviewer.exe",
+                        FileName = @"C:\Program Files (x86)\NICE\DCV\Client\bin\dcvviewer.exe",
                         Arguments = $"--host=\"{targethost}\" --user=\"{enteredUsername}\" --password=\"{enteredPassword}\" --fullscreen --no-tearing --enable-fullscreen-grip",
                         UseShellExecute = false,
                         RedirectStandardOutput = false,
@@ -211,7 +211,7 @@ namespace ZeroClientApp
                     try
                     {
                         Process process = Process.Start(startInfo);
-                        System.Threading.Tasks.Task.Run(() =>
+                        Task.Run(() =>
                         {
                             using (process)
                             {
