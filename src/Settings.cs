@@ -63,9 +63,7 @@ namespace ZeroClientApp
 
                     if (deviceInfo != null)
                     {
-                        // deviceInfo cannot be null here, so only a null tenantName falls back to
-                        // the placeholder.
-                        tenantNameLabel.Text = deviceInfo?.tenantName ?? "Unknown Tenant";
+                        tenantNameLabel.Text = deviceInfo.tenantName ?? "Unknown Tenant";
                         serialNumberLabel.Text = serialNumber; // Show the fetched serial number
                         connectivitySuccess = true;
                     }
@@ -81,7 +79,7 @@ namespace ZeroClientApp
                     // Do not shut down, proceed to display UI
                 }
             }
-            catch (Exception )
+            catch (Exception)
             {
                 // A failed lookup is reported as status text instead of ending the form, so the
                 // shutdown and close buttons stay reachable.
